@@ -12,7 +12,7 @@ namespace JalvaNia.Web.Services;
 public class ReservaService: ApiService {
     private readonly EspacoService _espacoService;
 
-    public ReservaService(HttpClient httpClient, OAuth0Service auth, IToastService toastService, EspacoService espacoService) : base(httpClient, auth, toastService) {
+    public ReservaService(HttpClient httpClient, OAuth0Service auth, IToastService toastService, EspacoService espacoService, IConfiguration configuration) : base(httpClient, auth, toastService, configuration) {
         _espacoService = espacoService;
     }
 

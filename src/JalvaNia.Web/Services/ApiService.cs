@@ -20,9 +20,9 @@ namespace JalvaNia.Web.Services
         private readonly HttpClient _httpClient;
         private readonly OAuth0Service _auth;
         protected readonly string BaseUrlApiVersion = "/api/v1";
-        protected ApiService(HttpClient httpClient, OAuth0Service auth, IToastService toastService)
+        protected ApiService(HttpClient httpClient, OAuth0Service auth, IToastService toastService, IConfiguration configuration)
             {
-                var urlApi = new Uri("https://spaces-api.example");
+                var urlApi = new Uri(configuration["UrlApi"]);
 
                 _httpClient = httpClient;
 

@@ -11,7 +11,7 @@ namespace JalvaNia.Web.Services
     public class EspacoService : ApiService
     {
         private readonly NavigationManager _navManager;
-        public EspacoService(HttpClient httpClient, OAuth0Service auth, IToastService toastService, NavigationManager navManager) : base(httpClient, auth, toastService)
+        public EspacoService(HttpClient httpClient, OAuth0Service auth, IToastService toastService, NavigationManager navManager, IConfiguration configuration) : base(httpClient, auth, toastService, configuration)
         {
             _navManager = navManager;
         }

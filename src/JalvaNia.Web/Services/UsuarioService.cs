@@ -11,7 +11,7 @@ namespace JalvaNia.Web.Services;
 public class UsuarioService : ApiService {
     private readonly OAuth0Service _oauth0Service;
     private Usuario _usuarioLogado;
-    public UsuarioService(HttpClient httpClient, OAuth0Service auth, IToastService toastService) : base(httpClient, auth, toastService) {
+    public UsuarioService(HttpClient httpClient, OAuth0Service auth, IToastService toastService, IConfiguration configuration) : base(httpClient, auth, toastService, configuration) {
         _oauth0Service = auth;
     }
 
