@@ -1,0 +1,59 @@
+using Blazored.SessionStorage;
+using Blazored.Toast;
+using Bunit;
+using JalvaNia.Web.OAuth0.Services;
+using JalvaNia.Web.Services;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using SpacesApi;
+
+namespace JalvaNia.Web.Tests;
+
+/// <summary>
+/// The app's services as Program.cs registers them, talking to the spaces API stand-in hosted
+/// in-process; the signed-in user's JSON sits in session storage through bunit's JS interop.
+/// </summary>
+public abstract class ContextoTeste : BunitContext
+{
+    protected readonly WebApplicationFactory<Program> Api = new();
+    protected readonly IRenderedComponent<BlazoredToasts> Toasts;
+    protected Func<HttpClient> Cliente;
+
+    protected ContextoTeste()
+    {
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+        {
+            ["Auth0:Authority"] = "http://localhost:5002",
+            ["Auth0:ClientId"] = "jalvania",
+            ["UrlApi"] = "http://localhost",
+        }).Build());
+        Cliente = () => Api.CreateClient();
+        Services.AddScoped(_ => Cliente());
+        Services.AddScoped<OAuth0Service>();
+        Services.AddScoped<UsuarioService>();
+        Services.AddScoped<EspacoService>();
+        Services.AddScoped<ReservaService>();
+        Services.AddBlazoredToast();
+        Services.AddBlazoredSessionStorage();
+        Toasts = Render<BlazoredToasts>();
+    }
+
+    protected Banco Banco => Api.Services.GetRequiredService<Banco>();
+
+    protected T Servico<T>() => Services.GetRequiredService<T>();
+
+    protected void Entrar(string login) =>
+        JSInterop.Setup<string>("sessionStorage.getItem", "oidc.user:http://localhost:5002:jalvania").SetResult(
+            JsonConvert.SerializeObject(new { id_token = "token", profile = new { sub = login, name = login, email = login + "@example.com" } }));
+
+    protected void EsperarToast(string texto) => Toasts.WaitForAssertion(() => Assert.Contains(texto, Toasts.Markup));
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing) Api.Dispose();
+        base.Dispose(disposing);
+    }
+}
