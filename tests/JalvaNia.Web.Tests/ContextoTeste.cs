@@ -3,6 +3,7 @@ using Blazored.Toast;
 using Bunit;
 using JalvaNia.Web.OAuth0.Services;
 using JalvaNia.Web.Services;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -17,12 +18,20 @@ namespace JalvaNia.Web.Tests;
 /// </summary>
 public abstract class ContextoTeste : BunitContext
 {
-    protected readonly WebApplicationFactory<Program> Api = new();
-    protected readonly IRenderedComponent<BlazoredToasts> Toasts;
+    protected readonly WebApplicationFactory<Program> Api;
+    private readonly bool apiPropria;
+    public readonly IRenderedComponent<BlazoredToasts> Toasts;
     protected Func<HttpClient> Cliente;
 
-    protected ContextoTeste()
+    /// <summary>
+    /// A second context on the same API stands for another user's browser.
+    /// </summary>
+    protected ContextoTeste(WebApplicationFactory<Program> api = null)
     {
+        Api = api ?? new WebApplicationFactory<Program>();
+        apiPropria = api == null;
+        // Hosting the API in every test, in parallel, takes longer than the one-second default.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(15);
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
         {
@@ -45,15 +54,19 @@ public abstract class ContextoTeste : BunitContext
 
     protected T Servico<T>() => Services.GetRequiredService<T>();
 
-    protected void Entrar(string login) =>
+    public string Endereco => Servico<NavigationManager>().Uri;
+
+    public void Entrar(string login) =>
         JSInterop.Setup<string>("sessionStorage.getItem", "oidc.user:http://localhost:5002:jalvania").SetResult(
             JsonConvert.SerializeObject(new { id_token = "token", profile = new { sub = login, name = login, email = login + "@example.com" } }));
 
-    protected void EsperarToast(string texto) => Toasts.WaitForAssertion(() => Assert.Contains(texto, Toasts.Markup));
+    public void EsperarToast(string texto) => Toasts.WaitForAssertion(() => Assert.Contains(texto, Toasts.Markup));
 
     protected override void Dispose(bool disposing)
     {
-        if (disposing) Api.Dispose();
+        if (disposing && apiPropria) Api.Dispose();
         base.Dispose(disposing);
     }
+
+    public class Sessao(WebApplicationFactory<Program> api) : ContextoTeste(api);
 }

@@ -368,10 +368,10 @@ namespace JalvaNia.Web.Components
         {
             await _espacoService.Excluir(espacoExclusao.Id);
             modalExclusao.Close();
-            // Reassigning Espacos and reapplying the parking filter refreshes the list after
-            // deletion; the text, capacity and type predicates the user set are kept because they
-            // live in fields.
+            // Reloads Espacos and re-renders, since this runs after the event's own render; the
+            // text, capacity and type predicates the user set are kept because they live in fields.
             await CarregarInformacoes();
+            StateHasChanged();
         }
 
     }

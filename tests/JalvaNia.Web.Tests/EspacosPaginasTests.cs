@@ -1,0 +1,126 @@
+using Bunit;
+using JalvaNia.Web.Components;
+using JalvaNia.Web.Pages;
+using Microsoft.AspNetCore.Components;
+
+namespace JalvaNia.Web.Tests;
+
+public class EspacosPaginasTests : ContextoTeste
+{
+    private static List<string> Nomes(IRenderedComponent<EspacoPrincipal> pagina)
+        => pagina.FindAll("tbody tr td:nth-of-type(1)").Select(td => td.TextContent).ToList();
+
+    private IRenderedComponent<EspacoPrincipal> Listar(string login)
+    {
+        Entrar(login);
+        var pagina = Render<EspacoPrincipal>();
+        pagina.WaitForAssertion(() => Assert.Equal(5, Nomes(pagina).Count));
+        return pagina;
+    }
+
+    [Fact]
+    public void Filtros_por_texto_tipo_e_capacidade()
+    {
+        var pagina = Listar("admin");
+        Assert.Contains("Espaços (5)", pagina.Find("h4").TextContent);
+
+        pagina.Find("input.col").Input("REUNIÃO");
+        pagina.WaitForAssertion(() => Assert.Equal(new[] { "Sala Azul", "Sala Verde" }, Nomes(pagina)));
+        pagina.Find("input.col").Input("");
+
+        pagina.Find("select").Change("Estacao");
+        pagina.WaitForAssertion(() => Assert.Equal(new[] { "Estação 12" }, Nomes(pagina)));
+        pagina.Find("select").Change("Estacionamento");
+        pagina.WaitForAssertion(() => Assert.Equal(new[] { "Vaga 7" }, Nomes(pagina)));
+        pagina.Find("select").Change("Todos");
+
+        pagina.Find("input[type=number]").Input("8");
+        pagina.WaitForAssertion(() => Assert.Equal(new[] { "Sala Azul", "Auditório" }, Nomes(pagina)));
+        Assert.Contains("Espaços (2)", pagina.Find("h4").TextContent);
+        pagina.Find("input[type=number]").Input("");
+        pagina.WaitForAssertion(() => Assert.Equal(5, Nomes(pagina).Count));
+    }
+
+    [Fact]
+    public void Admin_cria_um_espaco()
+    {
+        var lista = Listar("admin");
+        lista.Find("button.btn-success").Click();
+        lista.WaitForAssertion(() => Assert.EndsWith("/editarEspaco/0", Endereco));
+
+        var pagina = Render<EspacoEdicao>(p => p.Add(x => x.Id, 0));
+        pagina.WaitForAssertion(() => pagina.Find("form"));
+        pagina.FindAll("input")[0].Change("Sala Laranja");
+        pagina.FindAll("input")[1].Change("Nova");
+        pagina.FindAll("input")[2].Change("5");
+        pagina.Find("select").Change("SalaTreinamento");
+        pagina.Find("#disponivel").Change(true);
+        pagina.Find("form").Submit();
+
+        EsperarToast("Espaço salvo com sucesso!!");
+        var criado = Banco.Espacos.Single(e => e.Nome == "Sala Laranja");
+        Assert.Equal((6L, 5, 4, true), (criado.Id, criado.Capacidade, criado.TipoEspaco, criado.Disponivel));
+    }
+
+    [Fact]
+    public void Admin_edita_um_espaco()
+    {
+        var lista = Listar("admin");
+        lista.FindAll("tbody tr")[3].QuerySelector(".btn-warning").Click();
+        lista.WaitForAssertion(() => Assert.EndsWith("/editarEspaco/4", Endereco));
+
+        var pagina = Render<EspacoEdicao>(p => p.Add(x => x.Id, 4));
+        pagina.WaitForAssertion(() => Assert.Equal("Auditório", pagina.Find("input").GetAttribute("value")));
+        Assert.Equal("SalaTreinamento", pagina.Find("select").GetAttribute("value"));
+        pagina.FindAll("input")[2].Change("50");
+        pagina.Find("form").Submit();
+
+        EsperarToast("Espaço salvo com sucesso!!");
+        Assert.Equal(50, Banco.Espacos.Single(e => e.Id == 4).Capacidade);
+    }
+
+    [Fact]
+    public void Admin_exclui_um_espaco()
+    {
+        var pagina = Listar("admin");
+        pagina.FindAll("tbody tr")[4].QuerySelector(".btn-danger").Click();
+        pagina.WaitForAssertion(() => Assert.Contains("Sala Verde", pagina.Find(".modal-body").TextContent));
+
+        pagina.Find(".modal-footer .btn-danger").Click();
+
+        EsperarToast("Espaço 5 excluído");
+        pagina.WaitForAssertion(() => Assert.Equal(4, Nomes(pagina).Count));
+        Assert.EndsWith("/espacos", Endereco);
+        Assert.DoesNotContain(Banco.Espacos, e => e.Id == 5);
+    }
+
+    [Fact]
+    public void Nome_vazio_ou_capacidade_zero_nao_salvam()
+    {
+        Entrar("admin");
+        var pagina = Render<EspacoEdicao>(p => p.Add(x => x.Id, 1));
+        pagina.WaitForAssertion(() => Assert.Equal("Sala Azul", pagina.Find("input").GetAttribute("value")));
+
+        pagina.FindAll("input")[0].Change("");
+        pagina.FindAll("input")[2].Change("0");
+        pagina.Find("form").Submit();
+
+        pagina.WaitForAssertion(() => Assert.Equal(new[] { "É necessário informar o nome do Espaço", "A capacidade deve ser no minimo um." },
+            pagina.FindAll(".validation-message").Select(m => m.TextContent)));
+        Assert.Equal(("Sala Azul", 8), (Banco.Espacos[0].Nome, Banco.Espacos[0].Capacidade));
+    }
+
+    [Fact]
+    public void Quem_nao_e_admin_ve_a_lista_sem_acoes_e_nao_edita()
+    {
+        var pagina = Listar("maria");
+        Assert.DoesNotContain("Ação", pagina.Find("thead").TextContent);
+        Assert.Empty(pagina.FindAll("table button"));
+        Assert.DoesNotContain("Criar Novo Espaço", pagina.Markup);
+
+        Servico<NavigationManager>().NavigateTo("/editarEspaco/1");
+        var edicao = Render<EspacoEdicao>(p => p.Add(x => x.Id, 1));
+        edicao.WaitForAssertion(() => Assert.Equal("http://localhost/", Endereco));
+        EsperarToast("você não tem permissão para acessar essa pagina");
+    }
+}
