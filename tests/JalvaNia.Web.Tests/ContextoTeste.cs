@@ -1,3 +1,4 @@
+using AngleSharp.Dom;
 using Blazored.SessionStorage;
 using Blazored.Toast;
 using Bunit;
@@ -59,6 +60,15 @@ public abstract class ContextoTeste : BunitContext
     public void Entrar(string login) =>
         JSInterop.Setup<string>("sessionStorage.getItem", "oidc.user:http://localhost:5002:jalvania").SetResult(
             JsonConvert.SerializeObject(new { id_token = "token", profile = new { sub = login, name = login, email = login + "@example.com" } }));
+
+    public void EsperarEndereco(string fim) => Assert.True(SpinWait.SpinUntil(() => Endereco.EndsWith(fim), DefaultWaitTimeout), Endereco);
+
+    // Find and fire in one dispatcher turn, so that no render in between retires the handler.
+    public static void Clicar<T>(IRenderedComponent<T> c, Func<IElement> alvo, bool duplo = false) where T : IComponent
+        => c.InvokeAsync(() => duplo ? alvo().DoubleClickAsync(new()) : alvo().ClickAsync(new())).GetAwaiter().GetResult();
+
+    public static void Mudar<T>(IRenderedComponent<T> c, Func<IElement> alvo, object valor) where T : IComponent
+        => c.InvokeAsync(() => alvo().ChangeAsync(new ChangeEventArgs { Value = valor })).GetAwaiter().GetResult();
 
     public void EsperarToast(string texto) => Toasts.WaitForAssertion(() => Assert.Contains(texto, Toasts.Markup));
 
