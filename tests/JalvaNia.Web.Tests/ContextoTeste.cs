@@ -67,8 +67,11 @@ public abstract class ContextoTeste : BunitContext
     public static void Clicar<T>(IRenderedComponent<T> c, Func<IElement> alvo, bool duplo = false) where T : IComponent
         => c.InvokeAsync(() => duplo ? alvo().DoubleClickAsync(new()) : alvo().ClickAsync(new())).GetAwaiter().GetResult();
 
-    public static void Mudar<T>(IRenderedComponent<T> c, Func<IElement> alvo, object valor) where T : IComponent
-        => c.InvokeAsync(() => alvo().ChangeAsync(new ChangeEventArgs { Value = valor })).GetAwaiter().GetResult();
+    public static void Mudar<T>(IRenderedComponent<T> c, Func<IElement> alvo, object valor, bool digitando = false) where T : IComponent
+        => c.InvokeAsync(() => digitando ? alvo().InputAsync(new ChangeEventArgs { Value = valor }) : alvo().ChangeAsync(new ChangeEventArgs { Value = valor })).GetAwaiter().GetResult();
+
+    public static void Enviar<T>(IRenderedComponent<T> c) where T : IComponent
+        => c.InvokeAsync(() => c.Find("form").SubmitAsync()).GetAwaiter().GetResult();
 
     public void EsperarToast(string texto) => Toasts.WaitForAssertion(() => Assert.Contains(texto, Toasts.Markup));
 

@@ -24,20 +24,20 @@ public class EspacosPaginasTests : ContextoTeste
         var pagina = Listar("admin");
         Assert.Contains("Espaços (5)", pagina.Find("h4").TextContent);
 
-        pagina.Find("input.col").Input("REUNIÃO");
+        Mudar(pagina, () => pagina.Find("input.col"), "REUNIÃO", digitando: true);
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "Sala Azul", "Sala Verde" }, Nomes(pagina)));
-        pagina.Find("input.col").Input("");
+        Mudar(pagina, () => pagina.Find("input.col"), "", digitando: true);
 
-        pagina.Find("select").Change("Estacao");
+        Mudar(pagina, () => pagina.Find("select"), "Estacao");
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "Estação 12" }, Nomes(pagina)));
-        pagina.Find("select").Change("Estacionamento");
+        Mudar(pagina, () => pagina.Find("select"), "Estacionamento");
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "Vaga 7" }, Nomes(pagina)));
-        pagina.Find("select").Change("Todos");
+        Mudar(pagina, () => pagina.Find("select"), "Todos");
 
-        pagina.Find("input[type=number]").Input("8");
+        Mudar(pagina, () => pagina.Find("input[type=number]"), "8", digitando: true);
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "Sala Azul", "Auditório" }, Nomes(pagina)));
         Assert.Contains("Espaços (2)", pagina.Find("h4").TextContent);
-        pagina.Find("input[type=number]").Input("");
+        Mudar(pagina, () => pagina.Find("input[type=number]"), "", digitando: true);
         pagina.WaitForAssertion(() => Assert.Equal(5, Nomes(pagina).Count));
     }
 
@@ -45,17 +45,17 @@ public class EspacosPaginasTests : ContextoTeste
     public void Admin_cria_um_espaco()
     {
         var lista = Listar("admin");
-        lista.Find("button.btn-success").Click();
+        Clicar(lista, () => lista.Find("button.btn-success"));
         lista.WaitForAssertion(() => Assert.EndsWith("/editarEspaco/0", Endereco));
 
         var pagina = Render<EspacoEdicao>(p => p.Add(x => x.Id, 0));
         pagina.WaitForAssertion(() => pagina.Find("form"));
-        pagina.FindAll("input")[0].Change("Sala Laranja");
-        pagina.FindAll("input")[1].Change("Nova");
-        pagina.FindAll("input")[2].Change("5");
-        pagina.Find("select").Change("SalaTreinamento");
-        pagina.Find("#disponivel").Change(true);
-        pagina.Find("form").Submit();
+        Mudar(pagina, () => pagina.FindAll("input")[0], "Sala Laranja");
+        Mudar(pagina, () => pagina.FindAll("input")[1], "Nova");
+        Mudar(pagina, () => pagina.FindAll("input")[2], "5");
+        Mudar(pagina, () => pagina.Find("select"), "SalaTreinamento");
+        Mudar(pagina, () => pagina.Find("#disponivel"), true);
+        Enviar(pagina);
 
         EsperarToast("Espaço salvo com sucesso!!");
         var criado = Banco.Espacos.Single(e => e.Nome == "Sala Laranja");
@@ -66,14 +66,14 @@ public class EspacosPaginasTests : ContextoTeste
     public void Admin_edita_um_espaco()
     {
         var lista = Listar("admin");
-        lista.FindAll("tbody tr")[3].QuerySelector(".btn-warning").Click();
+        Clicar(lista, () => lista.FindAll("tbody tr")[3].QuerySelector(".btn-warning"));
         lista.WaitForAssertion(() => Assert.EndsWith("/editarEspaco/4", Endereco));
 
         var pagina = Render<EspacoEdicao>(p => p.Add(x => x.Id, 4));
         pagina.WaitForAssertion(() => Assert.Equal("Auditório", pagina.Find("input").GetAttribute("value")));
         Assert.Equal("SalaTreinamento", pagina.Find("select").GetAttribute("value"));
-        pagina.FindAll("input")[2].Change("50");
-        pagina.Find("form").Submit();
+        Mudar(pagina, () => pagina.FindAll("input")[2], "50");
+        Enviar(pagina);
 
         EsperarToast("Espaço salvo com sucesso!!");
         Assert.Equal(50, Banco.Espacos.Single(e => e.Id == 4).Capacidade);
@@ -83,10 +83,10 @@ public class EspacosPaginasTests : ContextoTeste
     public void Admin_exclui_um_espaco()
     {
         var pagina = Listar("admin");
-        pagina.FindAll("tbody tr")[4].QuerySelector(".btn-danger").Click();
+        Clicar(pagina, () => pagina.FindAll("tbody tr")[4].QuerySelector(".btn-danger"));
         pagina.WaitForAssertion(() => Assert.Contains("Sala Verde", pagina.Find(".modal-body").TextContent));
 
-        pagina.Find(".modal-footer .btn-danger").Click();
+        Clicar(pagina, () => pagina.Find(".modal-footer .btn-danger"));
 
         EsperarToast("Espaço 5 excluído");
         pagina.WaitForAssertion(() => Assert.Equal(4, Nomes(pagina).Count));
@@ -101,9 +101,9 @@ public class EspacosPaginasTests : ContextoTeste
         var pagina = Render<EspacoEdicao>(p => p.Add(x => x.Id, 1));
         pagina.WaitForAssertion(() => Assert.Equal("Sala Azul", pagina.Find("input").GetAttribute("value")));
 
-        pagina.FindAll("input")[0].Change("");
-        pagina.FindAll("input")[2].Change("0");
-        pagina.Find("form").Submit();
+        Mudar(pagina, () => pagina.FindAll("input")[0], "");
+        Mudar(pagina, () => pagina.FindAll("input")[2], "0");
+        Enviar(pagina);
 
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "É necessário informar o nome do Espaço", "A capacidade deve ser no minimo um." },
             pagina.FindAll(".validation-message").Select(m => m.TextContent)));

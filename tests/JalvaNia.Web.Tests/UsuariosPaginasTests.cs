@@ -28,21 +28,21 @@ public class UsuariosPaginasTests : ContextoTeste
         var pagina = Render<UsuarioPrincipal>();
         pagina.WaitForAssertion(() => Assert.Equal(3, Nomes(pagina).Count));
 
-        pagina.Find("input").Input("acme");
+        Mudar(pagina, () => pagina.Find("input"), "acme", digitando: true);
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "joao" }, Nomes(pagina)));
-        pagina.Find("input").Input("torre-que-nao-existe");
+        Mudar(pagina, () => pagina.Find("input"), "torre-que-nao-existe", digitando: true);
         pagina.WaitForAssertion(() => Assert.Empty(Nomes(pagina)));
-        pagina.Find("input").Input("");
+        Mudar(pagina, () => pagina.Find("input"), "", digitando: true);
 
-        pagina.FindAll("select")[0].Change("NaoAutorizado");
+        Mudar(pagina, () => pagina.FindAll("select")[0], "NaoAutorizado");
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "joao" }, Nomes(pagina)));
-        pagina.FindAll("select")[0].Change("Autorizado");
+        Mudar(pagina, () => pagina.FindAll("select")[0], "Autorizado");
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "admin", "maria" }, Nomes(pagina)));
-        pagina.FindAll("select")[0].Change("Todos");
+        Mudar(pagina, () => pagina.FindAll("select")[0], "Todos");
 
-        pagina.FindAll("select")[1].Change("Admin");
+        Mudar(pagina, () => pagina.FindAll("select")[1], "Admin");
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "admin" }, Nomes(pagina)));
-        pagina.FindAll("select")[1].Change("Normal");
+        Mudar(pagina, () => pagina.FindAll("select")[1], "Normal");
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "maria", "joao" }, Nomes(pagina)));
     }
 
@@ -65,17 +65,18 @@ public class UsuariosPaginasTests : ContextoTeste
     {
         Entrar("admin");
         var lista = Render<UsuarioPrincipal>();
-        lista.WaitForAssertion(() => lista.FindAll("tbody tr")[1].DoubleClick());
+        lista.WaitForAssertion(() => Assert.Equal(2, lista.FindAll("tbody tr").Count));
+        Clicar(lista, () => lista.FindAll("tbody tr")[1], duplo: true);
         lista.WaitForAssertion(() => Assert.EndsWith("/editarUsuario/2", Endereco));
 
         var pagina = Render<UsuarioEdicao>(p => p.Add(x => x.Id, 2));
         pagina.WaitForAssertion(() => Assert.Equal("maria", pagina.FindAll("input")[1].GetAttribute("value")));
-        pagina.FindAll("input")[1].Change("Maria Souza");
-        pagina.FindAll("input")[2].Change("ACME");
-        pagina.FindAll("input")[3].Change("D");
-        pagina.Find("#autorizado").Change(false);
-        pagina.Find("#admin").Change(true);
-        pagina.Find("form").Submit();
+        Mudar(pagina, () => pagina.FindAll("input")[1], "Maria Souza");
+        Mudar(pagina, () => pagina.FindAll("input")[2], "ACME");
+        Mudar(pagina, () => pagina.FindAll("input")[3], "D");
+        Mudar(pagina, () => pagina.Find("#autorizado"), false);
+        Mudar(pagina, () => pagina.Find("#admin"), true);
+        Enviar(pagina);
 
         EsperarToast("Usuário atualizado com sucesso!!");
         var maria = Banco.Usuarios.Single(u => u.Id == 2);
@@ -90,10 +91,11 @@ public class UsuariosPaginasTests : ContextoTeste
     {
         Entrar("admin");
         var pagina = Render<UsuarioPrincipal>();
-        pagina.WaitForAssertion(() => pagina.FindAll("tbody tr")[1].QuerySelector(".btn-danger").Click());
+        pagina.WaitForAssertion(() => Assert.Equal(2, Nomes(pagina).Count));
+        Clicar(pagina, () => pagina.FindAll("tbody tr")[1].QuerySelector(".btn-danger"));
 
         pagina.WaitForAssertion(() => Assert.Contains("maria@example.com", pagina.Find(".modal-body").TextContent));
-        pagina.Find(".modal-footer .btn-danger").Click();
+        Clicar(pagina, () => pagina.Find(".modal-footer .btn-danger"));
 
         EsperarToast("Usuário 2 excluído");
         pagina.WaitForAssertion(() => Assert.Equal(new[] { "admin" }, Nomes(pagina)));
@@ -114,8 +116,8 @@ public class UsuariosPaginasTests : ContextoTeste
         Entrar("admin");
         var pagina = Render<UsuarioEdicao>(p => p.Add(x => x.Id, id));
         pagina.WaitForAssertion(() => Assert.Equal("joao", pagina.FindAll("input")[1].GetAttribute("value")));
-        pagina.Find("#autorizado").Change(true);
-        pagina.Find("form").Submit();
+        Mudar(pagina, () => pagina.Find("#autorizado"), true);
+        Enviar(pagina);
         EsperarToast("Usuário atualizado com sucesso!!");
 
         using var joaoDepois = new Sessao(Api);
