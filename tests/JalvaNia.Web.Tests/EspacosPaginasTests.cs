@@ -119,8 +119,8 @@ public class EspacosPaginasTests : ContextoTeste
         Assert.DoesNotContain("Criar Novo Espaço", pagina.Markup);
 
         Servico<NavigationManager>().NavigateTo("/editarEspaco/1");
-        var edicao = Render<EspacoEdicao>(p => p.Add(x => x.Id, 1));
-        edicao.WaitForAssertion(() => Assert.Equal("http://localhost/", Endereco));
+        Render<EspacoEdicao>(p => p.Add(x => x.Id, 1));
+        EsperarEndereco("localhost/");
         EsperarToast("você não tem permissão para acessar essa pagina");
     }
 }

@@ -1,6 +1,7 @@
 using Bunit;
 using JalvaNia.Web.Pages;
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace JalvaNia.Web.Tests;
 
@@ -51,13 +52,14 @@ public class UsuariosPaginasTests : ContextoTeste
     {
         Entrar("maria");
 
+        Servico<NavigationManager>().NavigateTo("/usuarios");
         Render<UsuarioPrincipal>();
         EsperarToast("você não tem permissão para acessar essa pagina");
-        Assert.Equal("http://localhost/", Endereco);
+        EsperarEndereco("localhost/");
 
         Servico<NavigationManager>().NavigateTo("/editarUsuario/1");
-        var edicao = Render<UsuarioEdicao>(p => p.Add(x => x.Id, 1));
-        edicao.WaitForAssertion(() => Assert.Equal("http://localhost/", Endereco));
+        Render<UsuarioEdicao>(p => p.Add(x => x.Id, 1));
+        EsperarEndereco("localhost/");
     }
 
     [Fact]
@@ -108,8 +110,10 @@ public class UsuariosPaginasTests : ContextoTeste
         using (var joao = new Sessao(Api))
         {
             joao.Entrar("joao");
+            joao.Services.GetRequiredService<NavigationManager>().NavigateTo("/reservas");
             joao.Render<ReservaPrincipal>();
             joao.EsperarToast("Você não está autorizado");
+            joao.EsperarEndereco("localhost/");
         }
         var id = Banco.Usuarios.Single(u => u.IdAuth == "joao").Id;
 
@@ -122,9 +126,9 @@ public class UsuariosPaginasTests : ContextoTeste
 
         using var joaoDepois = new Sessao(Api);
         joaoDepois.Entrar("joao");
-        var reservas = joaoDepois.Render<ReservaPrincipal>();
-        reservas.WaitForAssertion(() => Assert.Contains("Reservas (0)", reservas.Markup));
-        Assert.DoesNotContain("Você não está autorizado", joaoDepois.Toasts.Markup);
-        Assert.EndsWith("/", joaoDepois.Endereco);
+        var reserva = joaoDepois.Render<ReservaEdicao>(p => p.Add(x => x.Id, 0));
+        reserva.WaitForAssertion(() => Assert.Single(reserva.FindAll("button"), b => b.TextContent == "Iniciar"));
+        Clicar(reserva, () => reserva.FindAll("button").Single(b => b.TextContent == "Iniciar"));
+        reserva.WaitForAssertion(() => Assert.Equal("Selecione o Espaço", reserva.Find(".card-header h6").TextContent));
     }
 }
