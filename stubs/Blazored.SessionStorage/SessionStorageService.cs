@@ -10,7 +10,12 @@ public interface ISessionStorageService
     ValueTask<string> GetItemAsStringAsync(string key, CancellationToken cancellationToken = default);
 }
 
-public class SessionStorageService : ISessionStorageService
+public interface ISyncSessionStorageService
+{
+    string GetItemAsString(string key);
+}
+
+public class SessionStorageService : ISessionStorageService, ISyncSessionStorageService
 {
     private readonly IJSRuntime _jsRuntime;
 
@@ -21,10 +26,15 @@ public class SessionStorageService : ISessionStorageService
 
     public ValueTask<string> GetItemAsStringAsync(string key, CancellationToken cancellationToken = default)
         => _jsRuntime.InvokeAsync<string>("sessionStorage.getItem", cancellationToken, key);
+
+    // In the browser the JS runtime is in-process, so sessionStorage can be read without awaiting.
+    public string GetItemAsString(string key)
+        => ((IJSInProcessRuntime)_jsRuntime).Invoke<string>("sessionStorage.getItem", key);
 }
 
 public static class ServiceCollectionExtensions
 {
     public static IServiceCollection AddBlazoredSessionStorage(this IServiceCollection services)
-        => services.AddScoped<ISessionStorageService, SessionStorageService>();
+        => services.AddScoped<ISessionStorageService, SessionStorageService>()
+            .AddScoped<ISyncSessionStorageService, SessionStorageService>();
 }

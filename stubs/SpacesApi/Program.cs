@@ -14,7 +14,7 @@ var api = app.MapGroup("/api/v1");
 IResult Ok(object data) => Results.Json(new { success = true, data });
 IResult Falha(params string[] errors) => Results.Json(new { success = false, errors }, statusCode: 400);
 IResult NaoEncontrado(string erro) => Results.Json(new { success = false, errors = new[] { erro } }, statusCode: 404);
-// The client sends dates with .NET's default DateTime.ToString().
+// The client sends dates with DateTime.ToString() in the invariant culture.
 DateTime Dia(string data) => DateTime.Parse(data, CultureInfo.InvariantCulture).Date;
 
 api.MapGet("/espaco", (Banco b) => { lock (b) return Ok(b.Espacos.ToList()); });

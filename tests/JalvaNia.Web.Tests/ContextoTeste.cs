@@ -73,6 +73,15 @@ public abstract class ContextoTeste : BunitContext
     public static void Enviar<T>(IRenderedComponent<T> c) where T : IComponent
         => c.InvokeAsync(() => c.Find("form").SubmitAsync()).GetAwaiter().GetResult();
 
+    // The requests that match fail as on a network failure; the others reach the API.
+    public void FalharQuando(Func<HttpRequestMessage, bool> falha) => Cliente = () => Api.CreateDefaultClient(new Falha(falha));
+
+    private class Falha(Func<HttpRequestMessage, bool> falha) : DelegatingHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            => falha(request) ? throw new HttpRequestException("Failed to fetch") : base.SendAsync(request, cancellationToken);
+    }
+
     public void EsperarToast(string texto) => Toasts.WaitForAssertion(() => Assert.Contains(texto, Toasts.Markup));
 
     protected override void Dispose(bool disposing)

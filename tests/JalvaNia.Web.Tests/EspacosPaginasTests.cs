@@ -95,6 +95,17 @@ public class EspacosPaginasTests : ContextoTeste
     }
 
     [Fact]
+    public void Falha_ao_excluir_chega_ao_clique()
+    {
+        FalharQuando(r => r.Method == HttpMethod.Delete);
+        var pagina = Listar("admin");
+        Clicar(pagina, () => pagina.FindAll("tbody tr")[4].QuerySelector(".btn-danger"));
+
+        Assert.Throws<HttpRequestException>(() => Clicar(pagina, () => pagina.Find(".modal-footer .btn-danger")));
+        Assert.Equal(5, Nomes(pagina).Count);
+    }
+
+    [Fact]
     public void Nome_vazio_ou_capacidade_zero_nao_salvam()
     {
         Entrar("admin");

@@ -82,6 +82,18 @@ public class ReservasPaginasTests : ContextoTeste
     }
 
     [Fact]
+    public void Falha_ao_carregar_a_reserva_vira_um_toast()
+    {
+        Reservado(1, 2, 1, Hoje, 9, 10);
+        FalharQuando(r => r.RequestUri.AbsolutePath.EndsWith("/reserva/1"));
+        var pagina = Listar("maria", 1);
+
+        Clicar(pagina, () => pagina.Find("tbody tr"), duplo: true);
+
+        EsperarToast("Falha ao carregar reserva. Tente novamente!");
+    }
+
+    [Fact]
     public void Admin_edita_reserva_de_outro_usuario()
     {
         Reservado(1, 2, 1, Amanha, 9, 10);
@@ -155,6 +167,19 @@ public class ReservasPaginasTests : ContextoTeste
         return p;
     }
 
+    private IRenderedComponent<ReservaEdicao> AteOEstacionamento()
+    {
+        var p = AteOPasso3("maria", "Estação 12");
+        Mudar(p, () => p.Find("#periodoManha"), true);
+        Verificar(p, "A reserva está válida!");
+        Avancar(p, "Reservar Estacionamento");
+
+        Mudar(p, () => p.Find("#usaEstacionamento"), true);
+        Escolher(p, 1, "Vaga 7");
+        p.WaitForAssertion(() => Assert.Contains("Alterar Estacionamento", Card(p).TextContent));
+        return p;
+    }
+
     private void Reservar(IRenderedComponent<ReservaEdicao> p)
     {
         Clicar(p, () => Botao(p, "Reservar"));
@@ -224,14 +249,7 @@ public class ReservasPaginasTests : ContextoTeste
     public void Estacao_de_trabalho_com_estacionamento()
     {
         Reservado(1, 1, 4, Amanha, 8, 12, 3, 2);
-        var p = AteOPasso3("maria", "Estação 12");
-        Mudar(p, () => p.Find("#periodoManha"), true);
-        Verificar(p, "A reserva está válida!");
-        Avancar(p, "Reservar Estacionamento");
-
-        Mudar(p, () => p.Find("#usaEstacionamento"), true);
-        Escolher(p, 1, "Vaga 7");
-        p.WaitForAssertion(() => Assert.Contains("Alterar Estacionamento", Card(p).TextContent));
+        var p = AteOEstacionamento();
         Clicar(p, () => Card(p).QuerySelectorAll("button").First(b => b.TextContent.Contains("Estacionamentos Reservados")));
         p.WaitForAssertion(() => Assert.Contains("Auditório", p.Find("#modais").Children[2].TextContent));
         Mudar(p, () => p.Find("#periodoTardeEstacionamento"), true);
@@ -246,6 +264,45 @@ public class ReservasPaginasTests : ContextoTeste
 
         var reserva = Banco.Reservas.Last();
         Assert.Equal((2L, true, 3L, 1, 1), (reserva.EspacoId, reserva.UsaEstacionamento, reserva.EstacionamentoId, reserva.PeriodoEstacionamento, reserva.Periodo));
+    }
+
+    [Fact]
+    public void Desmarcar_um_periodo_do_estacionamento_deixa_o_outro()
+    {
+        var p = AteOEstacionamento();
+        Mudar(p, () => p.Find("#periodoManhaEstacionamento"), true);
+        Mudar(p, () => p.Find("#periodoTardeEstacionamento"), true);
+        Mudar(p, () => p.Find("#periodoManhaEstacionamento"), false);
+        Verificar(p, "A reserva está válida!");
+        Avancar(p, "Resumo");
+        Assert.Contains("Estacionamento: Tarde", Card(p).TextContent);
+
+        Clicar(p, () => Botao(p, "Voltar"));
+        p.WaitForAssertion(() => Assert.Equal("Reservar Estacionamento", Passo(p)));
+        Mudar(p, () => p.Find("#periodoManhaEstacionamento"), true);
+        Mudar(p, () => p.Find("#periodoTardeEstacionamento"), false);
+        Verificar(p, "A reserva está válida!");
+        Avancar(p, "Resumo");
+        Assert.Contains("Estacionamento: Manhã", Card(p).TextContent);
+    }
+
+    [Fact]
+    public void Trocar_o_espaco_pede_nova_verificacao()
+    {
+        Reservado(1, 1, 4, Amanha, 9, 11);
+        var p = AteOPasso3("maria", "Sala Azul");
+        Mudar(p, () => p.FindAll("input[type=time]")[0], "09:00:00");
+        Mudar(p, () => p.FindAll("input[type=time]")[1], "11:00:00");
+        Verificar(p, "A reserva está válida!");
+
+        Clicar(p, () => Botao(p, "Voltar"));
+        Clicar(p, () => Botao(p, "Voltar"));
+        Escolher(p, 0, "Auditório");
+        Avancar(p, "Selecione a Data");
+        Avancar(p, "Escolha a Hora / Periodo");
+
+        Assert.True(Botao(p, "Avançar").HasAttribute("disabled"));
+        Verificar(p, "Já existe reserva para esse espaço nesse horário");
     }
 
     [Fact]

@@ -1,6 +1,8 @@
+using System.Globalization;
 using System.Net;
 using System.Text;
 using JalvaNia.Web.Models;
+using JalvaNia.Web.OAuth0.Services;
 using JalvaNia.Web.Services;
 using Bunit;
 using Microsoft.AspNetCore.Components;
@@ -55,6 +57,53 @@ public class ServicosTests : ContextoTeste
         await servico.Excluir(2);
         EsperarToast("Usuário 2 excluído");
         Assert.Null(await servico.ObterUsuarioPorId(2));
+    }
+
+    [Fact]
+    public async Task Usuario_atualizado_antes_de_carregar_o_usuario_logado()
+    {
+        Entrar("admin");
+        var servico = Servico<UsuarioService>();
+        var maria = await servico.ObterUsuarioPorId(2);
+
+        maria.Empresa = "Outra";
+        var salvo = await servico.InsereOuAtualiza(maria);
+
+        Assert.Equal("Outra", salvo.Empresa);
+    }
+
+    [Fact]
+    public async Task Perfil_lido_antes_de_qualquer_chamada_assincrona()
+    {
+        // In the browser a JS call's answer only arrives after the caller yields the thread.
+        JSInterop.Setup<string>(i => i.InvocationMethodName == "InvokeAsync");
+        JSInterop.Setup<string>(i => i.InvocationMethodName == "Invoke").SetResult(
+            "{\"id_token\":\"token\",\"profile\":{\"sub\":\"maria\",\"name\":\"maria\"}}");
+        var leitura = Task.Run(() => Servico<OAuth0Service>().Profile);
+
+        Assert.Same(leitura, await Task.WhenAny(leitura, Task.Delay(TimeSpan.FromSeconds(5))));
+        Assert.Equal("maria", (await leitura).IdOauth);
+    }
+
+    [Fact]
+    public async Task Consultas_por_dia_independem_da_cultura()
+    {
+        var dia = new DateTime(2030, 3, 5);
+        Banco.Reservas.Add(new SpacesApi.Reserva { Id = 1, UsuarioId = 2, EspacoId = 1, Data = dia, HoraInicio = dia.AddHours(9), HoraFim = dia.AddHours(10) });
+        Entrar("maria");
+        var servico = Servico<ReservaService>();
+        var cultura = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+        try
+        {
+            Assert.Single(await servico.ObterReservasPorData(dia));
+            Assert.Single(await servico.ObterReservasPorDataEspaco(dia, 1));
+            Assert.Single(await servico.ObterReservasUsuarioPorData(2, dia));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = cultura;
+        }
     }
 
     [Fact]

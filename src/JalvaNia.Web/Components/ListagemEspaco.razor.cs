@@ -360,11 +360,10 @@ namespace JalvaNia.Web.Components
         }
 
         /// <summary>
-        /// Runs as an event-callback lambda that discards the result of this void method, so the
-        /// renderer does not await it and any exception from Excluir or the reload is not surfaced
-        /// through the callback.
+        /// Runs as an event-callback lambda that returns this task, so the renderer awaits it and
+        /// any exception from Excluir or the reload is surfaced through the callback.
         /// </summary>
-        async void Excluir()
+        async Task Excluir()
         {
             await _espacoService.Excluir(espacoExclusao.Id);
             modalExclusao.Close();

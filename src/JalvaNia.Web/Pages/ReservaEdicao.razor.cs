@@ -159,8 +159,9 @@ namespace JalvaNia.Web.Pages
             // actually ended up holding the requested id.
             PassoEspaco.Status = Reserva.EspacoId != espacoId ? PassoStatus.NaoValidado : PassoStatus.Valido;
 
-            // A new space makes an earlier period check stale. The user has to touch the period
-            // again before checking availability.
+            // A new space makes an earlier period check stale: step 3 must be checked again, and
+            // in period mode the user has to touch the period before checking availability.
+            PassoPeriodoHorario.Status = PassoStatus.NaoValidado;
             if (Reserva.PorPeriodo)
             {
                 PossoValidarDisponibilidade = false;
@@ -435,6 +436,11 @@ namespace JalvaNia.Web.Pages
                     Reserva.DefinirPeriodoEstacionamento(Periodo.Manha);
                 }
 
+                if (!value && PeriodoTardeEstacionamento)
+                {
+                    Reserva.DefinirPeriodoEstacionamento(Periodo.Tarde);
+                }
+
                 // With neither box checked, the check stays disabled and step 4 is invalid.
                 if (!value && !PeriodoTardeEstacionamento)
                 {
@@ -467,6 +473,11 @@ namespace JalvaNia.Web.Pages
                 if (value && !PeriodoManhaEstacionamento)
                 {
                     Reserva.DefinirPeriodoEstacionamento(Periodo.Tarde);
+                }
+
+                if (!value && PeriodoManhaEstacionamento)
+                {
+                    Reserva.DefinirPeriodoEstacionamento(Periodo.Manha);
                 }
                  
                 // Same empty-selection rule as the morning parking box.
@@ -575,8 +586,8 @@ namespace JalvaNia.Web.Pages
                         PeriodoTardeEstacionamento = false;
                         break;
                     case Periodo.Tarde:
-                        PeriodoManhaEstacionamento = false;
                         PeriodoTardeEstacionamento = true;
+                        PeriodoManhaEstacionamento = false;
                         break;
 
                 }

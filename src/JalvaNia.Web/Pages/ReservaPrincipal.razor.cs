@@ -43,12 +43,21 @@ public partial class ReservaPrincipal : ComponentBase
     }
 
     /// <summary>
-    /// Bound to the list's double-click action; async void means any exception from the lookup is
-    /// not observed by the caller.
+    /// Bound to the list's double-click action; async void means no caller observes an exception,
+    /// so a failed lookup is caught here and shown as an error toast.
     /// </summary>
     private async void Editar(long id)
     {
-        var reserva = await _reservaService.ObterReservaPorId(id);
+        Reserva reserva;
+        try
+        {
+            reserva = await _reservaService.ObterReservaPorId(id);
+        }
+        catch (Exception)
+        {
+            _toastService.ShowError("Falha ao carregar reserva. Tente novamente!", "Ops");
+            return;
+        }
 
         if (reserva == null)
         {

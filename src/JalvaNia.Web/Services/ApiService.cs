@@ -107,7 +107,7 @@ namespace JalvaNia.Web.Services
             {
                 var obj = JsonConvert.DeserializeObject<SuccessResponse>(jsonString);
 
-                return obj.Data.ToString();
+                return obj?.Data?.ToString() ?? "";
             }
 
             try

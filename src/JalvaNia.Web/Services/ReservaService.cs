@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using Blazored.Toast.Services;
 using JalvaNia.Web.Models;
@@ -36,23 +37,23 @@ public class ReservaService: ApiService {
     public async Task<IEnumerable<Reserva>> ObterReservasPorDataEspaco(DateTime data, long espacoId) {
         var client = await HttpClient();
 
-        // The date is interpolated with DateTime's default formatting, so the query text follows
-        // the current culture.
-        var response = await client.GetAsync($"{BaseUrlApiVersion}/reserva/dia/espaco/{espacoId}?data={data}");
+        // The date goes in the invariant culture's format, which the API reads, whatever the
+        // current culture.
+        var response = await client.GetAsync($"{BaseUrlApiVersion}/reserva/dia/espaco/{espacoId}?data={data.ToString(CultureInfo.InvariantCulture)}");
         return await DesserializeObjeto<IEnumerable<Reserva>>(response);
     }
 
     public async Task<IEnumerable<Reserva>> ObterReservasPorData(DateTime data) {
         var client = await HttpClient();
 
-        var response = await client.GetAsync($"{BaseUrlApiVersion}/reserva/dia?data={data}");
+        var response = await client.GetAsync($"{BaseUrlApiVersion}/reserva/dia?data={data.ToString(CultureInfo.InvariantCulture)}");
         return await DesserializeObjeto<IEnumerable<Reserva>>(response);
     }
 
         public async Task<IEnumerable<Reserva>> ObterReservasUsuarioPorData(long usuarioId, DateTime data) {
         var client = await HttpClient();
 
-        var response = await client.GetAsync($"{BaseUrlApiVersion}/reserva/usuario/{usuarioId}/dia?data={data}");
+        var response = await client.GetAsync($"{BaseUrlApiVersion}/reserva/usuario/{usuarioId}/dia?data={data.ToString(CultureInfo.InvariantCulture)}");
         return await DesserializeObjeto<IEnumerable<Reserva>>(response);
     }
 

@@ -72,11 +72,9 @@ public class UsuarioService : ApiService {
         //Se o id for maior do que 0, significa que o usuario ja existe e esta sendo editada
         var resp = await client.PutAsync(BaseUrlApiVersion + $"/usuario", ObterStringContent(usuario));
         // After a successful update the cached logged-in user is reloaded when it is the user that
-        // was edited, or when the cache has Id zero.
+        // was edited, or when the cache has Id zero; a cache not loaded yet is left to load later.
         if (resp.IsSuccessStatusCode) {
-            // _usuarioLogado is dereferenced here without a null check, so it must already be
-            // loaded before an update reaches this line.
-            if (_usuarioLogado.Id == 0 || _usuarioLogado.Id == usuario.Id) {
+            if (_usuarioLogado?.Id == 0 || _usuarioLogado?.Id == usuario.Id) {
                 await ValidarUsuarioLogado();
             }    
 

@@ -10,11 +10,13 @@ namespace JalvaNia.Web.OAuth0.Services;
 /// </summary>
 public class OAuth0Service {
     private readonly ISessionStorageService _storage;
+    private readonly ISyncSessionStorageService _syncStorage;
     private readonly IConfiguration _configuration;
     private Auth0Object _auth0Object;
 
-    public OAuth0Service(ISessionStorageService storage, IConfiguration configuration) {
+    public OAuth0Service(ISessionStorageService storage, ISyncSessionStorageService syncStorage, IConfiguration configuration) {
         _storage = storage;
+        _syncStorage = syncStorage;
         _configuration = configuration;
     }
 
@@ -50,8 +52,9 @@ public class OAuth0Service {
     public Auth0Object AuthObject {
         get {
             if(_auth0Object == null) {
-                // Blocks on the async storage call because property getters cannot await.
-                var appUser =  _storage.GetItemAsStringAsync(Key).Result;
+                // Property getters cannot await, and blocking on a JS call hangs the browser's
+                // single thread, so the storage is read synchronously.
+                var appUser =  _syncStorage.GetItemAsString(Key);
                 if(string.IsNullOrEmpty(appUser)) {
                     return null;
                 }
