@@ -1,4 +1,4 @@
-using JalvaNia.Web.Components._3_Layouts;
+using JalvaNia.Web.Components.Layouts;
 using JalvaNia.Web.Models;
 using JalvaNia.Web.Services;
 using Microsoft.AspNetCore.Authorization;

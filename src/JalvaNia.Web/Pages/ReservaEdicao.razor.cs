@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using Blazored.Toast.Services;
 using JalvaNia.Web.Components;
-using JalvaNia.Web.Components._2_Listagens;
+using JalvaNia.Web.Components.Listagens;
 using JalvaNia.Web.Models;
 using JalvaNia.Web.ObjectValue;
 using JalvaNia.Web.Services;
