@@ -22,8 +22,6 @@ namespace JalvaNia.Web.Components
         private Func<Espaco, bool> predicateTipoEspaco = x => true;
         private Func<Espaco, bool> predicateQuantidade = x => true;
 
-        string filtro = "";
-
         [Parameter]
         public Action<long> AcaoDbClickLinha { get; set; }
 
@@ -287,9 +285,9 @@ namespace JalvaNia.Web.Components
             // type select is not rendered in that mode and the user cannot change it.
             if (SomenteEstacionamentos == true)
             {
-                ChangeEventArgs by = new ChangeEventArgs();
-                by.Value = "Estacionamento";
-                FiltrarTipoEspaco(by);
+                ChangeEventArgs args = new ChangeEventArgs();
+                args.Value = "Estacionamento";
+                FiltrarTipoEspaco(args);
             }
         }
         private void Filtrar(ChangeEventArgs args)

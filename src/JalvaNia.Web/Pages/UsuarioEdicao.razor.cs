@@ -46,9 +46,7 @@ public partial class UsuarioEdicao : ComponentBase
 
         // The service result replaces the form model directly; if it returns null the form would
         // bind to nothing.
-        var usuarioEncontrado = await _usuarioService.ObterUsuarioPorId(Id);
-
-        usuario = usuarioEncontrado;
+        usuario = await _usuarioService.ObterUsuarioPorId(Id);
     }
 
     private async Task Salvar()

@@ -44,8 +44,7 @@ namespace JalvaNia.Web.Services
             if (espaco.Id <= 0)
             {
                 var response = await client.PostAsync($"{BaseUrlApiVersion}/espaco", ObterStringContent(espaco));
-                var espacoCadastrado = await DesserializeObjeto<Espaco>(response);
-                return espacoCadastrado;
+                return await DesserializeObjeto<Espaco>(response);
             }
                 
 
