@@ -127,7 +127,7 @@ namespace JalvaNia.Web.Pages
 
                 // A past date is still stored on the booking. Only the step status blocks
                 // progress.
-                if (value.Date.Date < DateTime.Now.Date)
+                if (value.Date < DateTime.Now.Date)
                 {
                     PassoData.Status = PassoStatus.Invalido;
                     toastService.ShowError("Data deve ser maior ou no mínimo hoje.", "Oops");
@@ -727,7 +727,7 @@ namespace JalvaNia.Web.Pages
                 CardFinal.Hide();
             }
 
-            if (PassoAtual == 5)
+            if (PassoAtual == TotalPassos)
             {
                 CardFinal.Show();
 
@@ -984,7 +984,7 @@ namespace JalvaNia.Web.Pages
                 builder.AddContent(93, "Voltar");
                 builder.CloseElement();
 
-                if (PassoAtual == 5)
+                if (PassoAtual == TotalPassos)
                 {
                     builder.OpenElement(94, "button");
                     builder.AddAttribute(95, "class", "btn btn-success");
